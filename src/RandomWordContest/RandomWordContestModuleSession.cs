@@ -1,0 +1,7 @@
+using Celeste;
+using Celeste.Mod;
+
+namespace Celeste.Mod.RandomWordContest {
+    public class RandomWordContestModuleSession : EverestModuleSession {
+    }
+}
