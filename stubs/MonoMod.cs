@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace MonoMod.Utils {
     public class DynamicData(object target) {
-        public static DynamicData For(object target) => new DynamicData(target);
+        public static DynamicData For(object target) => new(target);
         public T Get<T>(string name) => (T) Field(name).GetValue(target);
         public void Set(string name, object value) => Field(name).SetValue(target, value);
 
@@ -31,7 +31,7 @@ namespace MonoMod.ModInterop {
                 exports[exportName + "." + method.Name] = method;
             string importName = type.GetCustomAttribute<ModImportNameAttribute>()?.Name;
             foreach (FieldInfo field in importName == null ? [] : type.GetFields(BindingFlags.Public | BindingFlags.Static)) {
-                if (field.FieldType.IsSubclassOf(typeof(Delegate)) && exports.TryGetValue(importName + "." + field.Name, out MethodInfo method))
+                if (exports.TryGetValue(importName + "." + field.Name, out MethodInfo method))
                     field.SetValue(null, method.CreateDelegate(field.FieldType));
             }
         }

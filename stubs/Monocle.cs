@@ -63,7 +63,7 @@ namespace Monocle {
     }
 
     public class Atlas(string folder) {
-        public MTexture this[string path] => File.Exists(Path.Combine(folder, path + ".png")) ? new MTexture() : throw new FileNotFoundException("No texture " + path + " in " + folder);
+        public MTexture this[string path] => File.Exists(Path.Combine(folder, path + ".png")) ? new MTexture() : throw new FileNotFoundException(path);
     }
 
     public class Sprite : Component {
@@ -76,7 +76,7 @@ namespace Monocle {
         public void AddLoop(string id, float delay, params MTexture[] frames) => animations[id] = frames;
 
         public void Play(string id) {
-            CurrentAnimationID = animations.ContainsKey(id) ? id : throw new ArgumentException("No animation " + id);
+            CurrentAnimationID = animations.ContainsKey(id) ? id : throw new ArgumentException(id);
         }
     }
 

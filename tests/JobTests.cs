@@ -8,7 +8,6 @@ using System;
 using Xunit;
 using static Celeste.WindController.Patterns;
 
-// One class, so that the tests run in sequence: the mod keeps static state.
 public class JobTests : IDisposable {
     public JobTests() {
         GravityHelperExports.SetPlayerGravity(0, 1f);
@@ -69,6 +68,11 @@ public class JobTests : IDisposable {
         Wind().SetPattern(Down);
         Program.Frame("");
         Assert.True(WindY() < 0);
+        Engine.Scene = Program.Level = new Level();
+        Program.Level.Add(new WindController(Up));
+        Program.Level.Add(new RWCReverseWindOnGravityChange(new EntityData(), default));
+        Program.Frame("");
+        Assert.True(WindY() > 0);
     }
 
     [Fact]

@@ -17,7 +17,7 @@ namespace Celeste.Mod.RandomWordContest {
         }
 
         public override void Awake(Scene scene) {
-            if (windController is null) {
+            if (windController?.Scene != scene) {
                 windController = scene.Entities.FindFirst<WindController>();
             }
             base.Awake(scene);
