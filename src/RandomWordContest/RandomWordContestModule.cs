@@ -27,7 +27,7 @@ namespace Celeste.Mod.RandomWordContest {
         }
 
         private void WindTrigger_OnEnter(On.Celeste.WindTrigger.orig_OnEnter orig, WindTrigger self, Player player) {
-            orig.Invoke(self, player);
+            orig(self, player);
             RWCReverseWindOnGravityChange.windController = self.Scene.Entities.FindFirst<WindController>();
             GravityChanged(RWCReverseWindOnGravityChange.windController, IsGravityNormal());
             if (self.Scene.Entities.FindFirst<RWCReverseWindOnGravityChange>() != null)
@@ -49,19 +49,19 @@ namespace Celeste.Mod.RandomWordContest {
                 WindController.Patterns pattern = windData.Get<WindController.Patterns>("pattern");
                 switch (pattern) {
                     case WindController.Patterns.Up:
-                        if (targetSpeed.Y > 0 & normalGravity)
+                        if (targetSpeed.Y > 0 && normalGravity)
                             targetSpeed.Y *= -1;
                         if (targetSpeed.Y < 0 && !normalGravity)
                             targetSpeed.Y *= -1;
                         break;
                     case WindController.Patterns.Down:
-                        if (targetSpeed.Y < 0 & normalGravity)
+                        if (targetSpeed.Y < 0 && normalGravity)
                             targetSpeed.Y *= -1;
                         if (targetSpeed.Y > 0 && !normalGravity)
                             targetSpeed.Y *= -1;
                         break;
                     case WindController.Patterns.Space:
-                        if (targetSpeed.Y > 0 & normalGravity)
+                        if (targetSpeed.Y > 0 && normalGravity)
                             targetSpeed.Y *= -1;
                         if (targetSpeed.Y < 0 && !normalGravity)
                             targetSpeed.Y *= -1;
