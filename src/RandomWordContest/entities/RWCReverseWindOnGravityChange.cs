@@ -24,8 +24,7 @@ namespace Celeste.Mod.RandomWordContest {
         }
 
         public override void Update() {
-            WindController controller = windController;
-            if (controller is null) return;
+            if (windController is null) return;
             WindController.Patterns pattern = DynamicData.For(windController).Get<WindController.Patterns>("pattern");
             if (pattern != lastPattern) {
                 lastPattern = pattern;
