@@ -10,7 +10,7 @@ namespace Celeste.Mod.RandomWordContest {
         Follower follower;
         string[] spriteLoopNames;
         int currLoop = 0;
-        bool InputPressed = false;
+        bool inputPressed = false;
         public RWCContraption(EntityData data, Vector2 offset) : base(data.Position + offset) {
             Tag = Tags.Global;
             Add(follower = new Follower(new EntityID(data.Level.Name, data.ID), onGainLeader, onLoseLeader));
@@ -55,8 +55,8 @@ namespace Celeste.Mod.RandomWordContest {
             if (!follower.HasLeader) {
                 player.Leader.GainFollower(follower);
             }
-            if (Input.Talk.Pressed && !InputPressed) {
-                InputPressed = true;
+            if (Input.Talk.Pressed && !inputPressed) {
+                inputPressed = true;
                 currLoop = (currLoop + 1) % spriteLoopNames.Length;
                 sprite.Play(spriteLoopNames[currLoop]);
                 SetWindPattern(currLoop);
@@ -67,7 +67,7 @@ namespace Celeste.Mod.RandomWordContest {
                     if ((currLoop == 0 && pattern != WindController.Patterns.Up) || (currLoop == 2 && pattern != WindController.Patterns.Down)) SetWindPattern(currLoop);
                 }
             }
-            InputPressed = Input.Talk.Pressed;
+            inputPressed = Input.Talk.Pressed;
         }
         public override void Awake(Scene scene) {
             base.Awake(scene);
