@@ -8,8 +8,8 @@ using System;
 using Xunit;
 using static Celeste.WindController.Patterns;
 
-public class JobTests : IDisposable {
-    public JobTests() {
+public class ModTests : IDisposable {
+    public ModTests() {
         GravityHelperExports.SetPlayerGravity(0, 1f);
         RWCReverseWindOnGravityChange.windController = null;
         Audio.CurrentAmbienceEventInstance = new FMOD.Studio.EventInstance();
